@@ -43,6 +43,13 @@ namespace Virtual_Level.Tests
             return Assert.IsType<TestLevelLandscape>(app.RootFrame.Content);
         }
 
+        // Until one reading has come.
+        static void Tilt(float x, float y)
+        {
+            Accelerometer.Position = new Vector3(x, y, 0);
+            Dispatcher.RunFor(20);
+        }
+
         [Fact]
         public void LaunchShowsMainPageInTheRootVisual()
         {
@@ -55,6 +62,62 @@ namespace Virtual_Level.Tests
         public void StartOpensTheLevelPage()
         {
             Assert.NotNull(Open().viewfinderBrush.Source);
+        }
+
+        // null: the tip before stays.
+        [Fact]
+        public void ReadingsShowTheTipOfTheirSideAndBand()
+        {
+            var tip = Open().textBlockTip;
+            var steps = new (float X, float Y, string Tip)[]
+            {
+                (-0.3f, -0.2f, "请将您的手机向左倾斜。"),
+                (-0.3f, -0.07f, "请将您的手机向左倾斜稍许。这样更准一些！"),
+                (-0.3f, 0.2f, "请将您的手机向右倾斜稍。"),
+                (-0.3f, 0.07f, "请将您的手机向右倾斜稍许。这样更准一些！"),
+                (-0.3f, 0.02f, null),
+                (-0.3f, 0.001f, "这个位置刚刚好，Hold住哈。"),
+                (0.3f, -0.2f, "请将您的手机向右倾斜。"),
+                (0.3f, -0.07f, "请将您的手机向右倾斜稍许。这样更准一些！"),
+                (0.3f, 0.2f, "请将您的手机向左倾斜稍。"),
+                (0.3f, 0.07f, "请将您的手机向左倾斜稍许。这样更准一些！"),
+                (0.3f, -0.02f, null),
+                (0.3f, -0.001f, "这个位置刚刚好，Hold住哈。"),
+                (0, 0.2f, null),
+            };
+            var expected = "";
+            foreach (var step in steps)
+            {
+                Tilt(step.X, step.Y);
+                expected = step.Tip ?? expected;
+                Assert.Equal(expected, tip.Text);
+            }
+        }
+
+        [Fact]
+        public void TipFadesOnceReadingsStopChangingIt()
+        {
+            var tip = Open().textBlockTip;
+            for (var fade = 0; fade < 2; fade++)
+            {
+                Tilt(-0.3f, -0.07f);
+                Tilt(-0.3f, 0.02f);
+                Dispatcher.RunFor(80);
+                Assert.Equal(0.95, tip.Opacity, 9);
+                Dispatcher.RunFor(1900);
+                Assert.Equal(0, tip.Opacity, 9);
+                // Stopped at 0 until the next tip.
+                Dispatcher.RunFor(1000);
+                Assert.Equal(0, tip.Opacity, 9);
+            }
+        }
+
+        [Fact]
+        public void WithoutSensorTheCameraIsStillSetUp()
+        {
+            var page = Open(false);
+            Assert.Contains("很抱歉，您的手机不支持感应器。", screen.ToString());
+            Assert.NotNull(page.viewfinderBrush.Source);
         }
     }
 }
