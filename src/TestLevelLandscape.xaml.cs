@@ -314,11 +314,11 @@ namespace Virtual_Level
                     // Start image capture.
                     if (_camera.IsFocusSupported == true)
                     {
-                        // Focus is requested and capture is called straight after. Without focus
-                        // support neither runs, and the press only hides the bar.
+                        // Focus is requested where the camera supports it; capture follows
+                        // either way.
                         _camera.Focus();
-                        _camera.CaptureImage();
                     }
+                    _camera.CaptureImage();
                 }
                 catch (Exception)
                 {

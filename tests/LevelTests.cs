@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Windows.Media;
 using System.Windows.Threading;
 using Microsoft.Devices;
 using Microsoft.Devices.Sensors;
+using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
@@ -49,6 +51,8 @@ namespace Virtual_Level.Tests
             Accelerometer.Position = new Vector3(x, y, 0);
             Dispatcher.RunFor(20);
         }
+
+        static void PressCamera(TestLevelLandscape page) => ((ApplicationBarIconButton)page.ApplicationBar.Buttons[0]).PerformClick();
 
         [Fact]
         public void LaunchShowsMainPageInTheRootVisual()
@@ -118,6 +122,64 @@ namespace Virtual_Level.Tests
             var page = Open(false);
             Assert.Contains("很抱歉，您的手机不支持感应器。", screen.ToString());
             Assert.NotNull(page.viewfinderBrush.Source);
+        }
+
+        [Theory]
+        [InlineData(-180, CameraType.Primary, CameraType.FrontFacing)]
+        [InlineData(180, CameraType.Primary)]
+        public void TurningRotatesTheViewfinder(double rotation, params CameraType[] cameras)
+        {
+            var brush = Open(true, cameras).viewfinderBrush;
+            Assert.Equal(cameras[^1], brush.Source.CameraType);
+            app.RootFrame.Turn(PageOrientation.LandscapeRight);
+            Assert.Equal(rotation, ((CompositeTransform)brush.RelativeTransform).Rotation);
+            app.RootFrame.Turn(PageOrientation.LandscapeLeft);
+            Assert.Equal(0, ((CompositeTransform)brush.RelativeTransform).Rotation);
+        }
+
+        [Fact]
+        public void WithoutPrimaryCameraTheCameraButtonDoesNothing()
+        {
+            var page = Open(true, CameraType.FrontFacing);
+            PressCamera(page);
+            Dispatcher.Run();
+            Assert.Contains("很抱歉您的手机不支持后置摄像头！", screen.ToString());
+            Assert.True(page.ApplicationBar.IsVisible);
+            Assert.False(Directory.Exists(MediaLibrary.CameraRollFolder));
+        }
+
+        [Fact]
+        public void CameraButtonSavesThePhotoAndRefusesWhileItIsPending()
+        {
+            var page = Open();
+            PressCamera(page);
+            Assert.False(page.ApplicationBar.IsVisible);
+            page.LayoutRoot.RaiseTap();
+            PressCamera(page);
+            Dispatcher.Run();
+            Assert.Contains("照片正在保存，请稍等。", screen.ToString());
+            var photo = Assert.Single(Directory.GetFiles(MediaLibrary.CameraRollFolder));
+            Assert.Matches(@"^\d{14}\.jpg$", Path.GetFileName(photo));
+            Assert.Equal(PhotoCamera.Picture, File.ReadAllBytes(photo));
+        }
+
+        [Fact]
+        public void TapTogglesTheAppBar()
+        {
+            var page = Open();
+            page.LayoutRoot.RaiseTap();
+            Assert.False(page.ApplicationBar.IsVisible);
+            page.LayoutRoot.RaiseTap();
+            Assert.True(page.ApplicationBar.IsVisible);
+        }
+
+        [Fact]
+        public void BackDisposesTheCameraAndShowsMainPage()
+        {
+            var camera = Open().viewfinderBrush.Source;
+            app.RootFrame.PressBackKey();
+            Assert.True(camera.IsDisposed);
+            Assert.IsType<MainPage>(app.RootFrame.Content);
         }
     }
 }
