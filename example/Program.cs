@@ -63,7 +63,8 @@ while ((line = Console.ReadLine()) != null)
     Show();
 }
 
-IEnumerable<string> Photos() => Directory.CreateDirectory(MediaLibrary.CameraRollFolder).EnumerateFiles().Select(f => f.Name);
+IEnumerable<string> Photos() => Directory.Exists(MediaLibrary.CameraRollFolder)
+    ? new DirectoryInfo(MediaLibrary.CameraRollFolder).EnumerateFiles().Select(f => f.Name) : new string[0];
 
 void Show()
 {
