@@ -226,6 +226,11 @@ namespace Virtual_Level
                 _camera.CaptureCompleted -= new EventHandler<Microsoft.Devices.CameraOperationCompletedEventArgs>(_camera_CaptureCompleted);
                 _camera.CaptureImageAvailable -= new EventHandler<Microsoft.Devices.ContentReadyEventArgs>(_camera_CaptureImageAvailable);
             }
+            // Each visit starts its own sensor.
+            if (accelerometer_ != null)
+            {
+                accelerometer_.Stop();
+            }
         }
         //视窗的界面方向改变时触发
 
@@ -266,7 +271,10 @@ namespace Virtual_Level
             base.OnOrientationChanged(e);
         }
         //＝＝＝＝＝＝＝＝＝＝添加拍摄照片的功能需要的代码内容=来源Windows Phone 内部的教程＝＝＝＝
-        void _camera_AutoFocusCompleted(object sender, Microsoft.Devices.CameraOperationCompletedEventArgs e) { }
+        void _camera_AutoFocusCompleted(object sender, Microsoft.Devices.CameraOperationCompletedEventArgs e)
+        {
+            _camera.CaptureImage();
+        }
         void _camera_Initialized(object sender, Microsoft.Devices.CameraOperationCompletedEventArgs e)
         {
             if (e.Succeeded)
@@ -314,11 +322,13 @@ namespace Virtual_Level
                     // Start image capture.
                     if (_camera.IsFocusSupported == true)
                     {
-                        // Focus is requested where the camera supports it; capture follows
-                        // either way.
+                        // Capture follows once focus completes.
                         _camera.Focus();
                     }
-                    _camera.CaptureImage();
+                    else
+                    {
+                        _camera.CaptureImage();
+                    }
                 }
                 catch (Exception)
                 {

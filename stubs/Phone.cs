@@ -209,7 +209,7 @@ namespace Microsoft.Devices
 
     public class PhotoCamera : Camera
     {
-        bool capturing;
+        bool busy;
 
         public PhotoCamera(CameraType type) => CameraType = type;
 
@@ -223,18 +223,21 @@ namespace Microsoft.Devices
         public event EventHandler<CameraOperationCompletedEventArgs> CaptureCompleted;
         public event EventHandler<ContentReadyEventArgs> CaptureImageAvailable;
 
-        public void Focus() => Dispatcher.UI.BeginInvoke(() => AutoFocusCompleted?.Invoke(this, Done));
+        // Focus and the picture come through the dispatcher; until then the camera is busy.
+        public void Focus() => Busy(() => AutoFocusCompleted?.Invoke(this, Done));
 
-        // The picture comes through the dispatcher; until then the camera is busy.
-        public void CaptureImage()
+        public void CaptureImage() =>
+            Busy(() => CaptureImageAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = new MemoryStream(Picture) }));
+
+        void Busy(Action done)
         {
-            if (capturing)
-                throw new InvalidOperationException("The camera is still capturing.");
-            capturing = true;
+            if (busy)
+                throw new InvalidOperationException("The camera is busy.");
+            busy = true;
             Dispatcher.UI.BeginInvoke(() =>
             {
-                capturing = false;
-                CaptureImageAvailable?.Invoke(this, new ContentReadyEventArgs { ImageStream = new MemoryStream(Picture) });
+                busy = false;
+                done();
             });
         }
     }
@@ -274,6 +277,8 @@ namespace Microsoft.Devices.Sensors
         public event EventHandler<SensorReadingEventArgs<AccelerometerReading>> CurrentValueChanged;
 
         public void Start() => timer.Start();
+
+        public void Stop() => timer.Stop();
     }
 }
 

@@ -148,10 +148,12 @@ namespace Virtual_Level.Tests
             Assert.False(Directory.Exists(MediaLibrary.CameraRollFolder));
         }
 
-        [Fact]
-        public void CameraButtonSavesThePhotoAndRefusesWhileItIsPending()
+        [Theory]
+        [InlineData(CameraType.Primary)]
+        [InlineData(CameraType.Primary, CameraType.FrontFacing)]
+        public void CameraButtonSavesThePhotoAndRefusesWhileItIsPending(params CameraType[] cameras)
         {
-            var page = Open();
+            var page = Open(true, cameras);
             PressCamera(page);
             Assert.False(page.ApplicationBar.IsVisible);
             page.LayoutRoot.RaiseTap();
@@ -176,9 +178,12 @@ namespace Virtual_Level.Tests
         [Fact]
         public void BackDisposesTheCameraAndShowsMainPage()
         {
-            var camera = Open().viewfinderBrush.Source;
+            var page = Open();
             app.RootFrame.PressBackKey();
-            Assert.True(camera.IsDisposed);
+            Assert.True(page.viewfinderBrush.Source.IsDisposed);
+            // The sensor stopped with it.
+            Tilt(-0.3f, -0.2f);
+            Assert.Null(page.textBlockTip.Text);
             Assert.IsType<MainPage>(app.RootFrame.Content);
         }
     }
